@@ -17,6 +17,11 @@ internal sealed class _SmallBasicProgram {
   static Primitive col;
   static Primitive sun;
 
+  static void Main()
+  {
+    _Main();
+  }
+
   internal static void _Main()
   {
     Microsoft.SmallBasic.Library.Internal.SmallBasicApplication.BeginProgram();
