@@ -18,7 +18,7 @@ namespace SmallBasicEV3Extension
     const double SensorAhead = 8;
     const double SensorAside = 1.5;
     // Motor A to D: degrees a second, degrees turned since the reset and degrees a Move has left,
-    // all in the motor's own direction before Invert.
+    // all as the shaft turns; Invert reverses only the commands and counts given through Run and Count.
     static readonly double[] speed = new double[4];
     static readonly double[] turned = new double[4];
     static readonly double[] remaining = new double[4];
