@@ -129,8 +129,9 @@ internal sealed class _SmallBasicProgram {
     {
       freeezeeeeeeeeeeeeee();
       grad = new Primitive(2720);
-      toline();
+      tograd();
       right();
+      SmallBasicEV3Extension.Motor.ResetCount(new Primitive("BC"));
       while (true)
       {
         if (((SmallBasicEV3Extension.Motor.GetCount(new Primitive("B")) + SmallBasicEV3Extension.Motor.GetCount(new Primitive("c"))) / new Primitive(2) < new Primitive(550)))
@@ -289,7 +290,7 @@ internal sealed class _SmallBasicProgram {
       }
     }
     SmallBasicEV3Extension.Motor.Stop(new Primitive("BC"), new Primitive("true"));
-    SmallBasicEV3Extension.Motor.MoveSync(new Primitive("BC"), new Primitive(60), new Primitive(30), new Primitive(25), new Primitive("false"));
+    SmallBasicEV3Extension.Motor.MoveSync(new Primitive("BC"), new Primitive(60), 0 - new Primitive(30), new Primitive(25), new Primitive("false"));
     Microsoft.SmallBasic.Library.Program.Delay(new Primitive(100));
   }
 
@@ -308,11 +309,12 @@ internal sealed class _SmallBasicProgram {
     {
       if ((i <= num))
       {
+        sen1();
+        sen2();
         while (true)
         {
           // Keeps following while neither sensor marks a crossing. It stops when both readings are
-          // 35 or below, or one is 15 or below while the other is 60 or above. The first test uses
-          // s1 and s2 left by the previous call.
+          // 35 or below, or one is 15 or below while the other is 60 or above.
           if (Primitive.op_And(Primitive.op_And(Primitive.op_Or((s1 > new Primitive(35)), (s2 > new Primitive(35))), Primitive.op_Or((s1 < new Primitive(60)), (s2 > new Primitive(15)))), Primitive.op_Or((s1 > new Primitive(15)), (s2 < new Primitive(60)))))
           {
             line();
