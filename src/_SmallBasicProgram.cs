@@ -127,7 +127,7 @@ internal sealed class _SmallBasicProgram {
     // col is fixed at 5 above, so only this branch runs.
     if ((col == new Primitive(5)))
     {
-      freeezeeeeeeeeeeeeee();
+      freeze();
       grad = new Primitive(2720);
       tograd();
       right();
@@ -153,13 +153,13 @@ internal sealed class _SmallBasicProgram {
       toline();
       right();
       toline();
-      freeezeeeeeeeeeeeeee();
+      freeze();
       right();
       toline();
       right();
       num = new Primitive(7);
       toline();
-      freeezeeeeeeeeeeeeee();
+      freeze();
       left();
       num = new Primitive(2);
       toline();
@@ -294,7 +294,7 @@ internal sealed class _SmallBasicProgram {
     Microsoft.SmallBasic.Library.Program.Delay(new Primitive(100));
   }
 
-  internal static void freeezeeeeeeeeeeeeee()
+  internal static void freeze()
   {
     // Flushing clears an earlier press so the wait cannot end at once.
     SmallBasicEV3Extension.Buttons.Flush();
